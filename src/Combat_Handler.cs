@@ -1,0 +1,533 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using System.Collections;
+using System;
+using System.Threading.Tasks;
+
+/// <summary>
+/// Runs random encounters, turn order, damage, experience and the boss chain; only one instance is
+/// kept.
+/// </summary>
+public class Combat_Handler : MonoBehaviour
+{
+    private int bossIndex;
+    public float coefficient = 10f;
+
+    public float timer = 1f;
+
+    public bool isFighting;
+    public bool isBossBattle;
+    public bool inDialogue;
+
+    private Quaternion playerRotation;
+    private Vector3 playerPosition;
+
+    private MovePlayer movePlayer;
+
+    private Animator playerAnimator;
+
+    public GameObject transition;
+
+    public GameObject panel;
+
+    private Animator transitionAnimator;
+
+    private UI_Manager setEnemy;
+
+    private Player_Stats playerStats;
+
+    public static Combat_Handler Instance;
+
+    public GameObject combatUI;
+
+    public GameObject mainCamera;
+
+    public GameObject combatCamera;
+
+    public GameObject angelBossModel;
+    public GameObject demonBossModel;
+
+    public Transform bossCameraPosition;
+
+    public GameObject enemySpot;
+
+    public GameObject playerObject;
+
+    public RuntimeAnimatorController combatAnimator;
+
+    public RuntimeAnimatorController mapAnimator;
+
+    public Enemy[] enemy;
+
+    private Enemy[] pickedBosses;
+
+    public Player player;
+
+    public GameObject[] bossTrigger;
+
+    void Start()
+    {
+        // Gives a six-second grace period after load before the first encounter roll.
+        timer = 6f;
+
+        transitionAnimator = panel.GetComponent<Animator>();
+
+        playerStats = playerObject.GetComponent<Player_Stats>();
+
+        setEnemy = combatUI.GetComponent<UI_Manager>();
+
+        movePlayer = playerObject.GetComponent<MovePlayer>();
+
+        playerAnimator = playerObject.GetComponent<Animator>();
+
+        foreach (Enemy enemy in enemy)
+        {
+            ResetOpponentStats(enemy);
+        }
+    }
+
+
+    void Update()
+    {
+        
+        // Rolls for an encounter only while the player moves outside combat and dialogue, once the
+        // cooldown has run out.
+        if (movePlayer.isMoving && !isFighting && timer <= 0 && !inDialogue)
+        {
+            TryStartCombat();
+        }
+
+        if (timer > 0)
+        {
+            timer -= 1f * Time.deltaTime;
+        }
+
+        if (inDialogue)
+        {
+            setEnemy.skillListUI.SetActive(false);
+        }
+        else
+        {
+            setEnemy.skillListUI.SetActive(true);
+        }
+
+        // inDialogue follows whether either dialogue box is visible, overriding what was set
+        // earlier in the frame.
+        if (!setEnemy.playerDialogueContainer.activeInHierarchy && !setEnemy.enemyDialogueContainer.activeInHierarchy)
+        {
+            inDialogue = false;
+        }
+        else
+        {
+            inDialogue = true;
+        }
+        if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.F) || Input.GetKeyDown(KeyCode.Space))
+        {
+            if (setEnemy.playerDialogueContainer.activeInHierarchy)
+            {
+
+                StartCoroutine(setEnemy.HideDialogue(player.playerName));
+            }
+            else if (setEnemy.enemyDialogueContainer.activeInHierarchy)
+            {
+
+                StartCoroutine(setEnemy.HideDialogue(setEnemy.enemyObject.enemyName));
+            }
+        }
+
+
+        
+        if (isFighting && !inDialogue)
+        {
+            // Starts a new coroutine every frame of a fight; EndBattle does nothing until
+            // someone's HP reaches 0.
+            StartCoroutine(EndBattle());
+        }
+
+        if (isBossBattle)
+        {
+            angelBossModel.SetActive(false);
+
+            demonBossModel.SetActive(false);
+        }
+    }
+
+    async void TryStartCombat()
+    {
+        await CombateChance();
+    }
+
+   
+
+
+    private Task CombateChance()
+    {
+        int gEnemy = UnityEngine.Random.Range(0, enemy.Length);
+
+        float enemyEncounter = UnityEngine.Random.Range(0f, 1f);
+
+        // Encounter happens when the roll is at or above encounterChance; a miss waits 1 second
+        // before the next roll.
+        if (enemyEncounter >= enemy[gEnemy].encounterChance)
+        {
+            GetPlayerPosition();
+            setEnemy.enemyObject = enemy[gEnemy];
+            SetGameState();
+            transition.SetActive(true);
+            transitionAnimator.SetTrigger("Out");
+            Task.Delay(500);
+            transitionAnimator.SetTrigger("In");
+            combatUI.SetActive(true);          
+            Task.Delay(200);
+            transition.SetActive(false);
+        }
+        else
+        {
+            timer = 1f;
+        }
+        return Task.Delay(500);
+    }
+
+    private async Task GetPlayerPosition()
+    {
+        playerPosition = playerObject.transform.localPosition;
+        playerRotation = playerObject.transform.localRotation;
+        Debug.Log($"[{DateTime.Now:yyyy-MM-dd HH:mm}] - Position :{playerPosition} - Rotation:{playerRotation}");
+        await Task.Delay(500);
+    }
+
+    private async Task ResetPlayerPosition()
+    {
+        playerObject.transform.localPosition = playerPosition;
+        playerObject.transform.localRotation = playerRotation;
+        Debug.Log($"[{DateTime.Now:yyyy-MM-dd HH:mm}] - Restored Position :{playerPosition} - Restored Rotation:{playerRotation}");
+        await Task.Delay(500);
+    }
+    private void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+    public void StartAttack(Attacks_Objects attack)
+    {
+        // Ties go to the player; the slower side only acts if it is still alive after the first
+        // blow.
+        if (player.speed >= setEnemy.enemyObject.speed) 
+        {
+            ExecutePlayerAttack(attack);
+            
+            if (setEnemy.enemyObject.currentHP > 0)
+            {
+                EnemyAttackAI();
+            }
+        }
+        else
+        {
+            EnemyAttackAI();
+            
+            if (player.currentHP > 0)
+            {
+                ExecutePlayerAttack(attack);
+            }
+        }
+    }
+
+    public void ExecutePlayerAttack(Attacks_Objects attack)
+    {
+        if (player.currentMP >= attack.manaCost)
+        {
+            // Example: mag 7, magPower 10, str 7, strPower 0 gives round(70*0.4)=28; against def
+            // 5, round(23*0.7)=16 damage.
+            int damageDone = Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - setEnemy.enemyObject.def) * 0.7f);
+            
+            int mpUsed = attack.manaCost;
+
+            if (attack.attackType.ToLower() == "heal")
+            {
+                // Example: mag 7 and magPower 20 heal round(2.45+20)=22, capped at maxHP.
+                int healValue = Mathf.RoundToInt((player.mag * 0.35f) + attack.magPower);
+                player.currentHP += healValue;
+                
+                if (player.currentHP > player.maxHP)
+                {
+                    player.currentHP = player.maxHP;
+                }
+
+                setEnemy.CombatHealDialogue(player.playerName, attack.attackName, healValue);
+                inDialogue = true;
+            }
+            else
+            {
+                setEnemy.enemyObject.currentHP -= damageDone;
+                setEnemy.CombatDamageDialogue(player.playerName, setEnemy.enemyObject.enemyName, attack.attackName, damageDone);
+                inDialogue = true;
+            }
+            player.currentMP -= mpUsed;
+            setEnemy.UpdateUI();
+        }
+        else
+        {
+            inDialogue = true;
+            setEnemy.CombatFeedbackDialogue("Mana insuficiente");
+        }
+    }
+
+    public void EnemyAttackAI()
+    {
+        bool attackFound = false;
+
+        //Heal Support
+        int healAttackId = 0;
+
+        // The int overload of Range excludes its maximum, so the last attack in the list is never
+        // picked here.
+        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, setEnemy.enemyObject.attackList.Length - 1));
+
+        List<int> friendlyIndex = new List<int>();
+        for (int i = 0; i <= setEnemy.enemyObject.attackList.Length - 1; i++)
+        {
+            if (setEnemy.enemyObject.attackList[i].attackType.ToLower() == "heal")
+            {
+                healAttackId = i;
+                attackFound = true;
+            }
+            else
+            {
+                friendlyIndex.Add(i);
+            }
+        }
+
+        if (attackFound == true)
+        {
+            // Heals only when it can pay the cost and HP is at or below 40% of maxHP.
+            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[healAttackId].manaCost && setEnemy.enemyObject.currentHP <= setEnemy.enemyObject.maxHP * 0.4f)
+            {
+                int healValue = Mathf.RoundToInt(setEnemy.enemyObject.mag * 0.35f + setEnemy.enemyObject.attackList[healAttackId].magPower);
+                setEnemy.enemyObject.currentHP += healValue;
+                if (setEnemy.enemyObject.currentHP > setEnemy.enemyObject.maxHP)
+                {
+                    setEnemy.enemyObject.currentHP = setEnemy.enemyObject.maxHP;
+                }
+                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[healAttackId].manaCost;
+                inDialogue = true;
+                setEnemy.CombatHealDialogue(setEnemy.enemyObject.enemyName, setEnemy.enemyObject.attackList[healAttackId].attackName, healValue);
+               
+            }
+            else
+            {
+                int selectedIndex = Mathf.RoundToInt(UnityEngine.Random.Range(0, friendlyIndex.Count));
+
+                if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[selectedIndex].manaCost)
+                {
+                    int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[selectedIndex].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[selectedIndex].strPower * setEnemy.enemyObject.str)) * 0.4f);
+                    setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[selectedIndex].manaCost;
+                    // The dialogue shows dmgDone from before defense and the 0.7 scaling, not what
+                    // the player actually lost.
+                    player.currentHP -= Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                    setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[selectedIndex].attackName, dmgDone);
+                    inDialogue = true;
+                }
+            }
+        }
+        else
+        {
+            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[enemyAttackId].manaCost)
+            {
+                // Without a heal skill, the multiplier is 0.6 instead of 0.4.
+                int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[enemyAttackId].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[enemyAttackId].strPower * setEnemy.enemyObject.str)) * 0.6f);
+                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[enemyAttackId].manaCost;
+                player.currentHP -= Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                inDialogue = true;
+                setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[enemyAttackId].attackName, dmgDone);
+               
+            }
+            else
+            {
+                inDialogue = true;
+                setEnemy.CombatFeedbackDialogue("Mana insuficiente.");
+            }
+
+            // HP is clamped at 0 only on this branch.
+            if (player.currentHP <= 0)
+            {
+                player.currentHP = 0;
+            }
+        }
+    }
+
+    public void ResetOpponentStats(Enemy enemy)
+    {
+        enemy.currentHP = enemy.maxHP;
+        enemy.currentMP = enemy.maxMP;
+    }
+
+    public IEnumerator EndBattle()
+    {
+
+
+        if (setEnemy.enemyObject.currentHP <= 0 || player.currentHP <= 0)
+        {
+            
+            
+            if (player.currentHP <= 0)
+            {
+                SceneManager.LoadScene("Game_Over");
+                
+            }
+
+            if (setEnemy.enemyObject.currentHP <= 0)
+            {
+                // Example: enemy level 5 with coefficient 10 and a gap under 3 levels gives
+                // 25*10=250 exp.
+                setEnemy.ExpGainText(player.playerName, HandleExpGain(player.playerLvl, setEnemy.enemyObject.enemyLvl));
+                player.playerCurrentExp += HandleExpGain(player.playerLvl, setEnemy.enemyObject.enemyLvl);
+
+                if (isBossBattle)
+                {
+                    bossIndex++;
+
+                    if (bossIndex < pickedBosses.Length)
+                    {
+                        StartBossBattle(pickedBosses);
+                    }
+                    else
+                    {
+                        isBossBattle = false;
+
+                        SceneManager.LoadScene("Ending");
+                    }
+                }
+            }
+
+            if (player.playerCurrentExp >= player.playerMaxExp)
+            {
+                playerStats.PlayerLvlUP();
+            }
+            
+            // Waits for a confirm key before returning to the map, so the result text stays on
+            // screen.
+            yield return new WaitUntil(() => Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.F) || Input.GetKeyDown(KeyCode.Space));
+
+            inDialogue = false;
+
+            if (!isBossBattle && !inDialogue)
+            {
+                Cursor.visible = false;
+                Cursor.lockState = CursorLockMode.Locked;
+
+                isFighting = false;
+
+                ResetPlayerPosition();
+                
+                movePlayer.enabled = true;
+
+                mainCamera.SetActive(true);
+
+                combatUI.SetActive(false);
+
+                enemySpot.SetActive(false);
+
+                ResetOpponentStats(setEnemy.enemyObject);
+
+                setEnemy.DestroyObject();
+                
+                playerAnimator.runtimeAnimatorController = mapAnimator;
+
+                setEnemy.enemyObject = null;
+
+                timer = 5f;
+            }
+           
+        }
+    }
+    /// <summary>
+    /// Experience is monsterLevel² × coefficient, scaled by 0.2 when the player is 3+ levels above
+    /// and 0.8 when 3+ below.
+    /// </summary>
+    public int HandleExpGain(int playerLevel, int monsterLevel)
+    {
+        int levelDifference = playerLevel - monsterLevel;
+
+        float levelModifier = 1.0f;
+
+        if (levelDifference >= 3)
+        {
+            levelModifier = 0.2f;
+        }
+        else if (levelDifference <= -3)
+        {
+            levelModifier = 0.8f;
+        }
+
+        int expGain = (int)((Mathf.Pow(monsterLevel, 2) * coefficient) * levelModifier);
+
+        return expGain;
+    }
+
+    /// <summary>
+    /// Switches the player, camera and cursor into combat mode.
+    /// </summary>
+    private void SetGameState()
+    {
+        Cursor.visible = true;
+        Cursor.lockState = CursorLockMode.None;
+
+        playerRotation = playerObject.transform.rotation;
+
+        isFighting = true;
+
+        movePlayer.enabled = false;
+
+        playerAnimator.runtimeAnimatorController = combatAnimator;
+
+        mainCamera.SetActive(false);
+
+        enemySpot.SetActive(true);
+
+        movePlayer.isMoving = false;
+
+        setEnemy.SetNewBattleUiText();
+    }
+
+    /// <summary>
+    /// Resets every boss's stats, then fights bosses[bossIndex]; EndBattle moves bossIndex forward
+    /// through the chain.
+    /// </summary>
+    public void StartBossBattle(Enemy[] bosses)
+    {
+        pickedBosses = bosses;
+
+        foreach (Enemy enemy in bosses)
+        {
+            ResetOpponentStats(enemy);
+        }
+
+        if (bossIndex < bosses.Length)
+        {
+            setEnemy.enemyObject = bosses[bossIndex];
+
+            isBossBattle = true;
+
+            SetGameState();
+
+            combatUI.GetComponentInChildren<Camera_Position>().CameraPosition = bossCameraPosition;
+
+            // Fixed pitch of -19 degrees for the boss view.
+            combatCamera.GetComponent<Transform>().rotation = Quaternion.Euler(-19f, 0f, 0f);
+
+            setEnemy.SetNewBattleUiText();
+
+            movePlayer.bossCamera.SetActive(false);
+
+            combatUI.SetActive(true);
+        }
+    }
+
+}
