@@ -286,9 +286,7 @@ public class Combat_Handler : MonoBehaviour
         //Heal Support
         int healAttackId = 0;
 
-        // The int overload of Range excludes its maximum, so the last attack in the list is never
-        // picked here.
-        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, setEnemy.enemyObject.attackList.Length - 1));
+        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, setEnemy.enemyObject.attackList.Length));
 
         List<int> friendlyIndex = new List<int>();
         for (int i = 0; i <= setEnemy.enemyObject.attackList.Length - 1; i++)
@@ -322,15 +320,14 @@ public class Combat_Handler : MonoBehaviour
             }
             else
             {
-                int selectedIndex = Mathf.RoundToInt(UnityEngine.Random.Range(0, friendlyIndex.Count));
+                int selectedIndex = friendlyIndex[Mathf.RoundToInt(UnityEngine.Random.Range(0, friendlyIndex.Count))];
 
                 if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[selectedIndex].manaCost)
                 {
                     int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[selectedIndex].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[selectedIndex].strPower * setEnemy.enemyObject.str)) * 0.4f);
                     setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[selectedIndex].manaCost;
-                    // The dialogue shows dmgDone from before defense and the 0.7 scaling, not what
-                    // the player actually lost.
-                    player.currentHP -= Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                    dmgDone = Mathf.RoundToInt((dmgDone - player.def) * 0.7f);
+                    player.currentHP -= dmgDone;
                     setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[selectedIndex].attackName, dmgDone);
                     inDialogue = true;
                 }
@@ -343,7 +340,8 @@ public class Combat_Handler : MonoBehaviour
                 // Without a heal skill, the multiplier is 0.6 instead of 0.4.
                 int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[enemyAttackId].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[enemyAttackId].strPower * setEnemy.enemyObject.str)) * 0.6f);
                 setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[enemyAttackId].manaCost;
-                player.currentHP -= Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                dmgDone = Mathf.RoundToInt((dmgDone - player.def) * 0.7f);
+                player.currentHP -= dmgDone;
                 inDialogue = true;
                 setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[enemyAttackId].attackName, dmgDone);
                
