@@ -326,7 +326,7 @@ public class Combat_Handler : MonoBehaviour
                 {
                     int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[selectedIndex].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[selectedIndex].strPower * setEnemy.enemyObject.str)) * 0.4f);
                     setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[selectedIndex].manaCost;
-                    dmgDone = Mathf.RoundToInt((dmgDone - player.def) * 0.7f);
+                    dmgDone = Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
                     player.currentHP -= dmgDone;
                     setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[selectedIndex].attackName, dmgDone);
                     inDialogue = true;
@@ -340,7 +340,7 @@ public class Combat_Handler : MonoBehaviour
                 // Without a heal skill, the multiplier is 0.6 instead of 0.4.
                 int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[enemyAttackId].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[enemyAttackId].strPower * setEnemy.enemyObject.str)) * 0.6f);
                 setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[enemyAttackId].manaCost;
-                dmgDone = Mathf.RoundToInt((dmgDone - player.def) * 0.7f);
+                dmgDone = Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
                 player.currentHP -= dmgDone;
                 inDialogue = true;
                 setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[enemyAttackId].attackName, dmgDone);
