@@ -39,13 +39,21 @@ static class Game
 
     public static Enemy Foe(string name) => Resources.Load<Enemy>("Enemies/" + name);
 
+    public static Attacks_Objects Skill(string name) => Resources.Load<Attacks_Objects>("Attacks/" + name);
+
+    /// <summary>Confirms each of the intro's 13 lines, which ends in First_Scene.</summary>
+    public static void PassIntro()
+    {
+        for (int i = 0; i < 13; i++) Play("Return", "");
+        Play("");
+    }
+
     /// <summary>New game from the menu through the intro to First_Scene, with no random encounters.</summary>
     public static void NewGame()
     {
         Boot();
         Play("click NewGame", "");
-        for (int i = 0; i < 13; i++) Play("Return", "");
-        Play("");
+        PassIntro();
         Foe("Slime").encounterChance = Foe("Fada").encounterChance = 2f;
     }
 

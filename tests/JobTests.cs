@@ -17,8 +17,7 @@ public class JobTests
         Play("click NewGame", "");
         Assert.Equal("Intro", Scene);
         Play("x3");
-        for (int i = 0; i < 13; i++) Play("Return", "");
-        Play("");
+        PassIntro();
         Assert.Equal("First_Scene", Scene);
         Assert.Equal((1, 0, 100, 385, 285, 5), (Hero.playerLvl, Hero.playerCurrentExp, Hero.playerMaxExp, Hero.currentHP, Hero.currentMP, Hero.speed));
         Assert.Equal(new Vector3(0f, 0.55f, 1f), Find("Player").transform.position);

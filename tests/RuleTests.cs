@@ -11,7 +11,7 @@ public class RuleTests
     {
         var combat = Fight("Slime");
         Hero.currentHP = 380;
-        combat.ExecutePlayerAttack(Resources.Load<Attacks_Objects>("Attacks/Cura"));
+        combat.ExecutePlayerAttack(Skill("Cura"));
         Assert.Equal((385, 265), (Hero.currentHP, Hero.currentMP));
         Assert.Equal("Heroi usou Cura e recuperou 22 de vida", Text("PlayerDialogueText"));
     }
@@ -21,10 +21,10 @@ public class RuleTests
     {
         var combat = Fight("Slime");
         Hero.currentMP = 10;
-        combat.ExecutePlayerAttack(Resources.Load<Attacks_Objects>("Attacks/Fogo"));
+        combat.ExecutePlayerAttack(Skill("Fogo"));
         Assert.Equal((40, 10), (Foe("Slime").currentHP, Hero.currentMP));
         Assert.Equal("Mana insuficiente", Text("PlayerDialogueText"));
-        Foe("Slime").attackList = new[] { Resources.Load<Attacks_Objects>("Attacks/Chama") };
+        Foe("Slime").attackList = new[] { Skill("Chama") };
         combat.EnemyAttackAI();
         Assert.Equal(385, Hero.currentHP);
         Assert.Equal("Mana insuficiente.", Text("PlayerDialogueText"));
@@ -47,7 +47,7 @@ public class RuleTests
     public void AnEnemyWithAHealNeverAttacksWithIt()
     {
         var combat = Fight("Slime");
-        Foe("Slime").attackList = new[] { Resources.Load<Attacks_Objects>("Attacks/Cura"), Resources.Load<Attacks_Objects>("Attacks/Investida") };
+        Foe("Slime").attackList = new[] { Skill("Cura"), Skill("Investida") };
         combat.EnemyAttackAI();
         Assert.Equal("Slime usou Investida e causou 9 de dano à Heroi", Text("EnemyDialogueText"));
     }
@@ -56,7 +56,7 @@ public class RuleTests
     public void AnEnemyWithoutAHealUsesEveryAttack()
     {
         var combat = Fight("Slime");
-        Foe("Slime").attackList = new[] { Resources.Load<Attacks_Objects>("Attacks/Investida"), Resources.Load<Attacks_Objects>("Attacks/Golpe") };
+        Foe("Slime").attackList = new[] { Skill("Investida"), Skill("Golpe") };
         var used = Enumerable.Range(0, 40).Select(_ => { combat.EnemyAttackAI(); return Text("EnemyDialogueText").Split(' ')[2]; }).ToHashSet();
         Assert.Equal(new[] { "Golpe", "Investida" }, used.OrderBy(n => n));
     }
@@ -65,7 +65,7 @@ public class RuleTests
     public void TheEnemyDamageTextShowsTheHPLost()
     {
         var combat = Fight("Fada");
-        Foe("Fada").attackList = Foe("Fada").attackList.Take(1).Append(Resources.Load<Attacks_Objects>("Attacks/Cura")).ToArray();
+        Foe("Fada").attackList = Foe("Fada").attackList.Take(1).Append(Skill("Cura")).ToArray();
         combat.EnemyAttackAI();
         Assert.Equal("Fada usou Faísca e causou 15 de dano à Heroi", Text("EnemyDialogueText"));
         Assert.Equal(370, Hero.currentHP);
@@ -79,12 +79,12 @@ public class RuleTests
     {
         var combat = Fight("Fada");
         Hero.currentHP = 1;
-        combat.StartAttack(Resources.Load<Attacks_Objects>("Attacks/Golpe"));
+        combat.StartAttack(Skill("Golpe"));
         Assert.Equal(60, Foe("Fada").currentHP);
         combat = Fight("Slime");
         Foe("Slime").speed = 5;
         Foe("Slime").currentHP = 1;
-        combat.StartAttack(Resources.Load<Attacks_Objects>("Attacks/Golpe"));
+        combat.StartAttack(Skill("Golpe"));
         Assert.Equal(385, Hero.currentHP);
     }
 
