@@ -161,7 +161,7 @@ public class Combat_Handler : MonoBehaviour
    
 
 
-    private Task CombateChance()
+    private async Task CombateChance()
     {
         int gEnemy = UnityEngine.Random.Range(0, enemy.Length);
 
@@ -176,17 +176,17 @@ public class Combat_Handler : MonoBehaviour
             SetGameState();
             transition.SetActive(true);
             transitionAnimator.SetTrigger("Out");
-            Task.Delay(500);
+            await Task.Delay(500);
             transitionAnimator.SetTrigger("In");
             combatUI.SetActive(true);          
-            Task.Delay(200);
+            await Task.Delay(200);
             transition.SetActive(false);
         }
         else
         {
             timer = 1f;
         }
-        return Task.Delay(500);
+        await Task.Delay(500);
     }
 
     private async Task GetPlayerPosition()
@@ -245,7 +245,7 @@ public class Combat_Handler : MonoBehaviour
         {
             // Example: mag 7, magPower 10, str 7, strPower 0 gives round(70*0.4)=28; against def
             // 5, round(23*0.7)=16 damage.
-            int damageDone = Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - setEnemy.enemyObject.def) * 0.7f);
+            int damageDone = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - setEnemy.enemyObject.def) * 0.7f));
             
             int mpUsed = attack.manaCost;
 
@@ -326,10 +326,15 @@ public class Combat_Handler : MonoBehaviour
                 {
                     int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[selectedIndex].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[selectedIndex].strPower * setEnemy.enemyObject.str)) * 0.4f);
                     setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[selectedIndex].manaCost;
-                    dmgDone = Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                    dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f));
                     player.currentHP -= dmgDone;
                     setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[selectedIndex].attackName, dmgDone);
                     inDialogue = true;
+                }
+                else
+                {
+                    inDialogue = true;
+                    setEnemy.CombatFeedbackDialogue("Mana insuficiente.");
                 }
             }
         }
@@ -340,7 +345,7 @@ public class Combat_Handler : MonoBehaviour
                 // Without a heal skill, the multiplier is 0.6 instead of 0.4.
                 int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[enemyAttackId].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[enemyAttackId].strPower * setEnemy.enemyObject.str)) * 0.6f);
                 setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[enemyAttackId].manaCost;
-                dmgDone = Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f);
+                dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f));
                 player.currentHP -= dmgDone;
                 inDialogue = true;
                 setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[enemyAttackId].attackName, dmgDone);

@@ -78,12 +78,12 @@ public class SaveLoad_Hanlder : MonoBehaviour
 
     public void LoadGame()
     {
-        // Altera o PlayerPref para não setar os valores do player toda vez que uma saga for carregada
-        PlayerPrefs.SetInt("LastSceneIndex", -1);
-        PlayerPrefs.Save();
-
         if (File.Exists(saveFilePath))
         {
+            // Altera o PlayerPref para não setar os valores do player toda vez que uma saga for carregada
+            PlayerPrefs.SetInt("LastSceneIndex", -1);
+            PlayerPrefs.Save();
+
             string json = File.ReadAllText(saveFilePath);
             PlayerData data = JsonUtility.FromJson<PlayerData>(json);
 

@@ -2,9 +2,11 @@
 // In place of drawing, the end of each frame prints what changed on screen. Not the real engine.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using TMPro;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -24,6 +26,7 @@ namespace UnityEngine
         static readonly List<Object> toDestroy = new();
         static readonly List<string> changes = new();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new();
+        static FrameContext context;
 
         /// <summary>Forgets everything loaded and loads scene 0, as when the program starts.</summary>
         public static void Boot()
@@ -39,6 +42,7 @@ namespace UnityEngine
             Application.quitting = false;
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;
+            SynchronizationContext.SetSynchronizationContext(context = new FrameContext());
             pendingScene = 0;
             LoadPendingScene();
             Flush();
@@ -58,7 +62,7 @@ namespace UnityEngine
         /// <summary>The objects of the loaded scene, in the order they were made.</summary>
         public static IEnumerable<GameObject> Objects => objects;
 
-        /// <summary>One frame: Start, Update, coroutines, then the end of the frame.</summary>
+        /// <summary>One frame: Start, Update, awaited tasks that are done, coroutines, then the end of the frame.</summary>
         public static void Frame()
         {
             frame++;
@@ -66,6 +70,7 @@ namespace UnityEngine
                 if (Running(b)) { b.started = true; Send(b, "Start"); }
             foreach (var b in Behaviours().Where(b => b.started).ToList())
                 if (Running(b)) Send(b, "Update");
+            context.RunPosted();
             foreach (var co in coroutines.ToList()) Resume(co, false);
             foreach (var co in coroutines.ToList()) Resume(co, true);
             foreach (var o in toDestroy.ToList()) DestroyNow(o);
@@ -236,6 +241,19 @@ namespace UnityEngine
                 go.transform.children.Add(childCopy.transform);
             }
             return go;
+        }
+
+        /// <summary>Runs what an await continues with on the frame loop, once a frame after Update, as the engine does.</summary>
+        sealed class FrameContext : SynchronizationContext
+        {
+            readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new();
+
+            public override void Post(SendOrPostCallback callback, object state) => posted.Enqueue((callback, state));
+
+            public void RunPosted()
+            {
+                for (int n = posted.Count; n > 0 && posted.TryDequeue(out var post); n--) Run(() => post.Item1(post.Item2));
+            }
         }
 
         internal static void Print(string change) => changes.Add(change);

@@ -296,6 +296,7 @@ namespace UnityEngine
         public const float Deg2Rad = MathF.PI / 180f, Rad2Deg = 180f / MathF.PI;
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
     }
 

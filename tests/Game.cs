@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -58,7 +59,7 @@ static class Game
     }
 
     /// <summary>A new game, then a walk after the grace period until the only field enemy is met.</summary>
-    public static Combat_Handler Fight(string enemy)
+    public static Combat_Handler Meet(string enemy)
     {
         NewGame();
         var combat = Find<Combat_Handler>();
@@ -66,6 +67,20 @@ static class Game
         Foe(enemy).encounterChance = 0f;
         Play("x60", "W x3", "");
         return combat;
+    }
+
+    /// <summary>Meets the enemy and plays idle frames until the transition into combat is over.</summary>
+    public static Combat_Handler Fight(string enemy)
+    {
+        var combat = Meet(enemy);
+        WaitFor(() => !combat.transition.activeSelf);
+        return combat;
+    }
+
+    /// <summary>Plays idle frames until the condition holds, for at most five seconds of real time.</summary>
+    public static void WaitFor(Func<bool> condition)
+    {
+        for (var end = DateTime.Now.AddSeconds(5); !condition() && DateTime.Now < end; Thread.Sleep(10)) Play("");
     }
 
     /// <summary>Closes the turn's dialogue boxes, one confirm each, and lets the skill list come back.</summary>

@@ -54,7 +54,10 @@ public class JobTests
     [Fact]
     public void WalkingMeetsARandomEnemy()
     {
-        var combat = Fight("Slime");
+        var combat = Meet("Slime");
+        Assert.True(Find("Transition").activeSelf);
+        Assert.False(Find("CombatUI").activeSelf);
+        WaitFor(() => !Find("Transition").activeSelf);
         Assert.True(combat.isFighting);
         Assert.True(Find("CombatUI").activeSelf);
         Assert.False(Find("MainCamera").activeSelf);
@@ -84,6 +87,10 @@ public class JobTests
         Assert.False(Find("SkillList").activeSelf);
         Confirm();
         Assert.True(Find("SkillList").activeSelf);
+        Foe("Slime").def = 30;
+        Play("click Golpe", "");
+        Assert.Equal("Heroi usou Golpe e causou 0 de dano à Slime", Text("PlayerDialogueText"));
+        Assert.Equal(("22", "370"), (Text("currentEnemyHP"), Text("currentPlayerHP")));
     }
 
     [Fact]

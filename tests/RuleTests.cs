@@ -107,7 +107,11 @@ public class RuleTests
     public void LoadWithoutASaveFileStaysOnTheMenu()
     {
         Boot();
+        Hero.currentHP = 1;
         Play("click LoadGame", "", "");
         Assert.Equal("Main_Menu", Scene);
+        Play("click NextScene", "");
+        PassIntro();
+        Assert.Equal(385, Hero.currentHP);
     }
 }
