@@ -33,7 +33,7 @@ public class Combat_Handler : MonoBehaviour
 
     private Animator transitionAnimator;
 
-    private UI_Manager setEnemy;
+    private UI_Manager uiManager;
 
     private Player_Stats playerStats;
 
@@ -75,7 +75,7 @@ public class Combat_Handler : MonoBehaviour
 
         playerStats = playerObject.GetComponent<Player_Stats>();
 
-        setEnemy = combatUI.GetComponent<UI_Manager>();
+        uiManager = combatUI.GetComponent<UI_Manager>();
 
         movePlayer = playerObject.GetComponent<MovePlayer>();
 
@@ -105,16 +105,16 @@ public class Combat_Handler : MonoBehaviour
 
         if (inDialogue)
         {
-            setEnemy.skillListUI.SetActive(false);
+            uiManager.skillListUI.SetActive(false);
         }
         else
         {
-            setEnemy.skillListUI.SetActive(true);
+            uiManager.skillListUI.SetActive(true);
         }
 
         // inDialogue follows whether either dialogue box is visible, overriding what was set
         // earlier in the frame.
-        if (!setEnemy.playerDialogueContainer.activeInHierarchy && !setEnemy.enemyDialogueContainer.activeInHierarchy)
+        if (!uiManager.playerDialogueContainer.activeInHierarchy && !uiManager.enemyDialogueContainer.activeInHierarchy)
         {
             inDialogue = false;
         }
@@ -124,15 +124,15 @@ public class Combat_Handler : MonoBehaviour
         }
         if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.F) || Input.GetKeyDown(KeyCode.Space))
         {
-            if (setEnemy.playerDialogueContainer.activeInHierarchy)
+            if (uiManager.playerDialogueContainer.activeInHierarchy)
             {
 
-                StartCoroutine(setEnemy.HideDialogue(player.playerName));
+                StartCoroutine(uiManager.HideDialogue(player.playerName));
             }
-            else if (setEnemy.enemyDialogueContainer.activeInHierarchy)
+            else if (uiManager.enemyDialogueContainer.activeInHierarchy)
             {
 
-                StartCoroutine(setEnemy.HideDialogue(setEnemy.enemyObject.enemyName));
+                StartCoroutine(uiManager.HideDialogue(uiManager.enemyObject.enemyName));
             }
         }
 
@@ -163,16 +163,16 @@ public class Combat_Handler : MonoBehaviour
 
     private async Task CombateChance()
     {
-        int gEnemy = UnityEngine.Random.Range(0, enemy.Length);
+        int enemyIndex = UnityEngine.Random.Range(0, enemy.Length);
 
         float enemyEncounter = UnityEngine.Random.Range(0f, 1f);
 
         // Encounter happens when the roll is at or above encounterChance; a miss waits 1 second
         // before the next roll.
-        if (enemyEncounter >= enemy[gEnemy].encounterChance)
+        if (enemyEncounter >= enemy[enemyIndex].encounterChance)
         {
             GetPlayerPosition();
-            setEnemy.enemyObject = enemy[gEnemy];
+            uiManager.enemyObject = enemy[enemyIndex];
             SetGameState();
             transition.SetActive(true);
             transitionAnimator.SetTrigger("Out");
@@ -219,11 +219,11 @@ public class Combat_Handler : MonoBehaviour
     {
         // Ties go to the player; the slower side only acts if it is still alive after the first
         // blow.
-        if (player.speed >= setEnemy.enemyObject.speed) 
+        if (player.speed >= uiManager.enemyObject.speed) 
         {
             ExecutePlayerAttack(attack);
             
-            if (setEnemy.enemyObject.currentHP > 0)
+            if (uiManager.enemyObject.currentHP > 0)
             {
                 EnemyAttackAI();
             }
@@ -245,7 +245,7 @@ public class Combat_Handler : MonoBehaviour
         {
             // Example: mag 7, magPower 10, str 7, strPower 0 gives round(70*0.4)=28; against def
             // 5, round(23*0.7)=16 damage.
-            int damageDone = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - setEnemy.enemyObject.def) * 0.7f));
+            int damageDone = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - uiManager.enemyObject.def) * 0.7f));
             
             int mpUsed = attack.manaCost;
 
@@ -260,22 +260,22 @@ public class Combat_Handler : MonoBehaviour
                     player.currentHP = player.maxHP;
                 }
 
-                setEnemy.CombatHealDialogue(player.playerName, attack.attackName, healValue);
+                uiManager.CombatHealDialogue(player.playerName, attack.attackName, healValue);
                 inDialogue = true;
             }
             else
             {
-                setEnemy.enemyObject.currentHP -= damageDone;
-                setEnemy.CombatDamageDialogue(player.playerName, setEnemy.enemyObject.enemyName, attack.attackName, damageDone);
+                uiManager.enemyObject.currentHP -= damageDone;
+                uiManager.CombatDamageDialogue(player.playerName, uiManager.enemyObject.enemyName, attack.attackName, damageDone);
                 inDialogue = true;
             }
             player.currentMP -= mpUsed;
-            setEnemy.UpdateUI();
+            uiManager.UpdateUI();
         }
         else
         {
             inDialogue = true;
-            setEnemy.CombatFeedbackDialogue("Mana insuficiente");
+            uiManager.CombatFeedbackDialogue("Mana insuficiente");
         }
     }
 
@@ -286,12 +286,12 @@ public class Combat_Handler : MonoBehaviour
         //Heal Support
         int healAttackId = 0;
 
-        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, setEnemy.enemyObject.attackList.Length));
+        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, uiManager.enemyObject.attackList.Length));
 
         List<int> friendlyIndex = new List<int>();
-        for (int i = 0; i <= setEnemy.enemyObject.attackList.Length - 1; i++)
+        for (int i = 0; i <= uiManager.enemyObject.attackList.Length - 1; i++)
         {
-            if (setEnemy.enemyObject.attackList[i].attackType.ToLower() == "heal")
+            if (uiManager.enemyObject.attackList[i].attackType.ToLower() == "heal")
             {
                 healAttackId = i;
                 attackFound = true;
@@ -305,56 +305,56 @@ public class Combat_Handler : MonoBehaviour
         if (attackFound == true)
         {
             // Heals only when it can pay the cost and HP is at or below 40% of maxHP.
-            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[healAttackId].manaCost && setEnemy.enemyObject.currentHP <= setEnemy.enemyObject.maxHP * 0.4f)
+            if (uiManager.enemyObject.currentMP >= uiManager.enemyObject.attackList[healAttackId].manaCost && uiManager.enemyObject.currentHP <= uiManager.enemyObject.maxHP * 0.4f)
             {
-                int healValue = Mathf.RoundToInt(setEnemy.enemyObject.mag * 0.35f + setEnemy.enemyObject.attackList[healAttackId].magPower);
-                setEnemy.enemyObject.currentHP += healValue;
-                if (setEnemy.enemyObject.currentHP > setEnemy.enemyObject.maxHP)
+                int healValue = Mathf.RoundToInt(uiManager.enemyObject.mag * 0.35f + uiManager.enemyObject.attackList[healAttackId].magPower);
+                uiManager.enemyObject.currentHP += healValue;
+                if (uiManager.enemyObject.currentHP > uiManager.enemyObject.maxHP)
                 {
-                    setEnemy.enemyObject.currentHP = setEnemy.enemyObject.maxHP;
+                    uiManager.enemyObject.currentHP = uiManager.enemyObject.maxHP;
                 }
-                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[healAttackId].manaCost;
+                uiManager.enemyObject.currentMP -= uiManager.enemyObject.attackList[healAttackId].manaCost;
                 inDialogue = true;
-                setEnemy.CombatHealDialogue(setEnemy.enemyObject.enemyName, setEnemy.enemyObject.attackList[healAttackId].attackName, healValue);
+                uiManager.CombatHealDialogue(uiManager.enemyObject.enemyName, uiManager.enemyObject.attackList[healAttackId].attackName, healValue);
                
             }
             else
             {
                 int selectedIndex = friendlyIndex[Mathf.RoundToInt(UnityEngine.Random.Range(0, friendlyIndex.Count))];
 
-                if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[selectedIndex].manaCost)
+                if (uiManager.enemyObject.currentMP >= uiManager.enemyObject.attackList[selectedIndex].manaCost)
                 {
-                    int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[selectedIndex].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[selectedIndex].strPower * setEnemy.enemyObject.str)) * 0.4f);
-                    setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[selectedIndex].manaCost;
-                    dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f));
+                    int dmgDone = Mathf.RoundToInt(((uiManager.enemyObject.attackList[selectedIndex].magPower * uiManager.enemyObject.mag) + (uiManager.enemyObject.attackList[selectedIndex].strPower * uiManager.enemyObject.str)) * 0.4f);
+                    uiManager.enemyObject.currentMP -= uiManager.enemyObject.attackList[selectedIndex].manaCost;
+                    dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - uiManager.enemyObject.def) * 0.7f));
                     player.currentHP -= dmgDone;
-                    setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[selectedIndex].attackName, dmgDone);
+                    uiManager.CombatDamageDialogue(uiManager.enemyObject.enemyName, player.playerName, uiManager.enemyObject.attackList[selectedIndex].attackName, dmgDone);
                     inDialogue = true;
                 }
                 else
                 {
                     inDialogue = true;
-                    setEnemy.CombatFeedbackDialogue("Mana insuficiente.");
+                    uiManager.CombatFeedbackDialogue("Mana insuficiente.");
                 }
             }
         }
         else
         {
-            if (setEnemy.enemyObject.currentMP >= setEnemy.enemyObject.attackList[enemyAttackId].manaCost)
+            if (uiManager.enemyObject.currentMP >= uiManager.enemyObject.attackList[enemyAttackId].manaCost)
             {
                 // Without a heal skill, the multiplier is 0.6 instead of 0.4.
-                int dmgDone = Mathf.RoundToInt(((setEnemy.enemyObject.attackList[enemyAttackId].magPower * setEnemy.enemyObject.mag) + (setEnemy.enemyObject.attackList[enemyAttackId].strPower * setEnemy.enemyObject.str)) * 0.6f);
-                setEnemy.enemyObject.currentMP -= setEnemy.enemyObject.attackList[enemyAttackId].manaCost;
-                dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - setEnemy.enemyObject.def) * 0.7f));
+                int dmgDone = Mathf.RoundToInt(((uiManager.enemyObject.attackList[enemyAttackId].magPower * uiManager.enemyObject.mag) + (uiManager.enemyObject.attackList[enemyAttackId].strPower * uiManager.enemyObject.str)) * 0.6f);
+                uiManager.enemyObject.currentMP -= uiManager.enemyObject.attackList[enemyAttackId].manaCost;
+                dmgDone = Mathf.Max(0, Mathf.RoundToInt((dmgDone - uiManager.enemyObject.def) * 0.7f));
                 player.currentHP -= dmgDone;
                 inDialogue = true;
-                setEnemy.CombatDamageDialogue(setEnemy.enemyObject.enemyName, player.playerName, setEnemy.enemyObject.attackList[enemyAttackId].attackName, dmgDone);
+                uiManager.CombatDamageDialogue(uiManager.enemyObject.enemyName, player.playerName, uiManager.enemyObject.attackList[enemyAttackId].attackName, dmgDone);
                
             }
             else
             {
                 inDialogue = true;
-                setEnemy.CombatFeedbackDialogue("Mana insuficiente.");
+                uiManager.CombatFeedbackDialogue("Mana insuficiente.");
             }
 
             // HP is clamped at 0 only on this branch.
@@ -375,7 +375,7 @@ public class Combat_Handler : MonoBehaviour
     {
 
 
-        if (setEnemy.enemyObject.currentHP <= 0 || player.currentHP <= 0)
+        if (uiManager.enemyObject.currentHP <= 0 || player.currentHP <= 0)
         {
             
             
@@ -385,12 +385,12 @@ public class Combat_Handler : MonoBehaviour
                 
             }
 
-            if (setEnemy.enemyObject.currentHP <= 0)
+            if (uiManager.enemyObject.currentHP <= 0)
             {
                 // Example: enemy level 5 with coefficient 10 and a gap under 3 levels gives
                 // 25*10=250 exp.
-                setEnemy.ExpGainText(player.playerName, HandleExpGain(player.playerLvl, setEnemy.enemyObject.enemyLvl));
-                player.playerCurrentExp += HandleExpGain(player.playerLvl, setEnemy.enemyObject.enemyLvl);
+                uiManager.ExpGainText(player.playerName, HandleExpGain(player.playerLvl, uiManager.enemyObject.enemyLvl));
+                player.playerCurrentExp += HandleExpGain(player.playerLvl, uiManager.enemyObject.enemyLvl);
 
                 if (isBossBattle)
                 {
@@ -437,13 +437,13 @@ public class Combat_Handler : MonoBehaviour
 
                 enemySpot.SetActive(false);
 
-                ResetOpponentStats(setEnemy.enemyObject);
+                ResetOpponentStats(uiManager.enemyObject);
 
-                setEnemy.DestroyObject();
+                uiManager.DestroyObject();
                 
                 playerAnimator.runtimeAnimatorController = mapAnimator;
 
-                setEnemy.enemyObject = null;
+                uiManager.enemyObject = null;
 
                 timer = 5f;
             }
@@ -496,7 +496,7 @@ public class Combat_Handler : MonoBehaviour
 
         movePlayer.isMoving = false;
 
-        setEnemy.SetNewBattleUiText();
+        uiManager.SetNewBattleUiText();
     }
 
     /// <summary>
@@ -514,7 +514,7 @@ public class Combat_Handler : MonoBehaviour
 
         if (bossIndex < bosses.Length)
         {
-            setEnemy.enemyObject = bosses[bossIndex];
+            uiManager.enemyObject = bosses[bossIndex];
 
             isBossBattle = true;
 
@@ -525,7 +525,7 @@ public class Combat_Handler : MonoBehaviour
             // Fixed pitch of -19 degrees for the boss view.
             combatCamera.GetComponent<Transform>().rotation = Quaternion.Euler(-19f, 0f, 0f);
 
-            setEnemy.SetNewBattleUiText();
+            uiManager.SetNewBattleUiText();
 
             movePlayer.bossCamera.SetActive(false);
 
