@@ -246,8 +246,6 @@ public class Combat_Handler : MonoBehaviour
             // Example: mag 7, magPower 10, str 7, strPower 0 gives round(70*0.4)=28; against def
             // 5, round(23*0.7)=16 damage.
             int damageDone = Mathf.Max(0, Mathf.RoundToInt((Mathf.RoundToInt(((attack.magPower * player.mag) + (attack.strPower * player.str)) * 0.4f) - uiManager.enemyObject.def) * 0.7f));
-            
-            int mpUsed = attack.manaCost;
 
             if (attack.attackType.ToLower() == "heal")
             {
@@ -269,7 +267,7 @@ public class Combat_Handler : MonoBehaviour
                 uiManager.CombatDamageDialogue(player.playerName, uiManager.enemyObject.enemyName, attack.attackName, damageDone);
                 inDialogue = true;
             }
-            player.currentMP -= mpUsed;
+            player.currentMP -= attack.manaCost;
             uiManager.UpdateUI();
         }
         else
@@ -286,7 +284,7 @@ public class Combat_Handler : MonoBehaviour
         //Heal Support
         int healAttackId = 0;
 
-        int enemyAttackId = Mathf.RoundToInt(UnityEngine.Random.Range(0, uiManager.enemyObject.attackList.Length));
+        int enemyAttackId = UnityEngine.Random.Range(0, uiManager.enemyObject.attackList.Length);
 
         List<int> friendlyIndex = new List<int>();
         for (int i = 0; i <= uiManager.enemyObject.attackList.Length - 1; i++)
@@ -320,7 +318,7 @@ public class Combat_Handler : MonoBehaviour
             }
             else
             {
-                int selectedIndex = friendlyIndex[Mathf.RoundToInt(UnityEngine.Random.Range(0, friendlyIndex.Count))];
+                int selectedIndex = friendlyIndex[UnityEngine.Random.Range(0, friendlyIndex.Count)];
 
                 if (uiManager.enemyObject.currentMP >= uiManager.enemyObject.attackList[selectedIndex].manaCost)
                 {

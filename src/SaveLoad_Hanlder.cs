@@ -52,9 +52,9 @@ public class SaveLoad_Hanlder : MonoBehaviour
         // Verifica se os objetos não são nulos antes de salvar a posição
         if (player != null && player_obj != null)
         {
-            // This is a local position, and line 121 restores it as a local position, so the saved
-            // value only means the same place under the same parent.
-            data.position = new Vector3(player_obj.transform.localPosition.x, player_obj.transform.localPosition.y, player_obj.transform.localPosition.z);
+            // This is a local position, and SetPlayerDataAndPosition restores it as a local position,
+            // so the saved value only means the same place under the same parent.
+            data.position = player_obj.transform.localPosition;
         }
         else
         {

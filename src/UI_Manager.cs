@@ -49,7 +49,7 @@ public class UI_Manager : MonoBehaviour
 
 void Start()
     {
-        playerName.SetText(player.playerName.ToString());
+        playerName.SetText(player.playerName);
         playerLvl.SetText(player.playerLvl.ToString());
         currentPlayerHP.SetText(player.currentHP.ToString());
         maxPlayerHP.SetText(player.maxHP.ToString());
@@ -139,7 +139,7 @@ void Start()
             Quaternion.Euler(0f, 65f, 0f)
         );
 
-        enemyName.SetText(enemyObject.enemyName.ToString());
+        enemyName.SetText(enemyObject.enemyName);
         enemyLvl.SetText(enemyObject.enemyLvl.ToString());
         // Current HP and MP are shown as the maximums, which assumes the enemy starts at full. The
         // next UpdateUI call replaces them with the real current values.
