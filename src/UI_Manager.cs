@@ -210,19 +210,19 @@ void Start()
         }
     }
 
-    public void CombatHealDialogue(string attackerName, string attackName, int damage)
+    public void CombatHealDialogue(string attackerName, string attackName, int healValue)
     {
         if (attackerName.ToLower() == player.playerName.ToLower())
         {
             playerDialogueContainer.SetActive(true);
             playerDialogueText.SetText("");
-            playerDialogueText.SetText(string.Format("{0} usou {1} e recuperou {2} de vida", attackerName, attackName, damage));
+            playerDialogueText.SetText(string.Format("{0} usou {1} e recuperou {2} de vida", attackerName, attackName, healValue));
         }
         else
         {
             enemyDialogueContainer.SetActive(true);
             enemyDialogueText.SetText("");
-            enemyDialogueText.SetText(string.Format("{0} usou {1} e recuperou {2} de vida", attackerName, attackName, damage));
+            enemyDialogueText.SetText(string.Format("{0} usou {1} e recuperou {2} de vida", attackerName, attackName, healValue));
         }
     }
 
